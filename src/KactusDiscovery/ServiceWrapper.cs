@@ -1,0 +1,20 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Opens a channel of contract T to the application server at the given host and port, at
+    /// net.tcp://{host}:{port}/{name of T}. Net.tcp gives the sessions that the contract requires.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public ServiceWrapper(string host, string port)
+        {
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
+            Channel = factory.CreateChannel();
+        }
+
+        public T Channel { get; private set; }
+    }
+}
