@@ -29,7 +29,7 @@ namespace AppServer
             Console.WriteLine(operation + " " + Text(argument));
             if (user == null)
                 throw new FaultException("La sesión no ha hecho ProgramLogin");
-            if (operation.StartsWith("AS_") && !providers.Contains((string)argument))
+            if (operation.StartsWith("AS_") && argument != null && !providers.Contains((string)argument))
                 providers.Add((string)argument);
         }
 
