@@ -104,8 +104,8 @@ namespace KSoPamalBD
             {
                 InicializaServer();
 
-                Object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return result != null ? result : DBNull.Value;
+                // Not sent again: the server may already have applied the delta.
+                throw new COMException(e.GetType().FullName + this.Message);
             }
             catch (Exception e)
             {

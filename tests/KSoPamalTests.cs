@@ -1,8 +1,13 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using KSoPamalBD;
 using Xunit;
 
@@ -109,6 +114,24 @@ namespace KSoPamalBD.Tests
             Assert.Equal(0, errores);
             cliente.AS_Execute("Cargos", "DELETE FROM CARGOS", ref parametros, ref ownerData);
             Assert.Equal("Empleados,Cargos", cliente.AS_GetProviderNames());
+
+            // An update that times out may have been applied already, so it is not sent again.
+            // The server is held up writing its line until the call has timed out; the lines
+            // after it go to a new writer and are not held up.
+            var salida = new StringWriter();
+            Console.SetOut(salida);
+            TextWriter retenida = Console.Out;
+            var canal = (IContextChannel)typeof(KSoPamal).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cliente);
+            canal.OperationTimeout = TimeSpan.FromSeconds(2);
+            lock (retenida)
+            {
+                var llamada = Task.Factory.StartNew(() => cliente.AS_ApplyUpdates("Cargos", new byte[] { 1 }, 0, out errores, ref ownerData), TaskCreationOptions.LongRunning);
+                Thread.Sleep(1000);
+                Console.SetOut(salida);
+                Assert.IsType<COMException>(Assert.Throws<AggregateException>(() => llamada.Wait()).InnerException);
+            }
+            Thread.Sleep(500);
+            Assert.Single(Regex.Matches(salida.ToString(), "AS_ApplyUpdates Cargos"));
         }
 
         [Fact]
