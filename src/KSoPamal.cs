@@ -18,7 +18,7 @@ namespace KSoPamalBD
     [ComVisible(true)]
     public interface IKSoPamal
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
@@ -56,8 +56,8 @@ namespace KSoPamalBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KSoPamal()
         {
@@ -72,7 +72,7 @@ namespace KSoPamalBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(this.g_valueA, this.g_valueB);
+            Set_Appserver(this.g_host, this.g_port);
             if (this.ProgramLogin(this.g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(this.g_Txterror);
         }
@@ -598,12 +598,11 @@ namespace KSoPamalBD
         /// The two values are kept so InicializaServer can rebuild the same channel later. Each
         /// call replaces com with a new channel from the discovery wrapper.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
-            var DiscoveryWrapper = new KactusDiscovery.ServiceWrapper<KSoPamalBD.ServiceReference.IKSoPamalWCF>(valueA, valueB);
-            com = DiscoveryWrapper.Channel;
+            this.g_host = host;
+            this.g_port = port;
+            com = new ServiceWrapper<IKSoPamalWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
