@@ -153,7 +153,7 @@ namespace KSoPamalBD
                 Params = "";
                 return result;
             }
-            catch (TimeoutException e)
+            catch (TimeoutException)
             {
                 InicializaServer();
 
@@ -476,8 +476,7 @@ namespace KSoPamalBD
             try
             {
                 Object[] parmt = (Object[])pDataIN;
-                Int32 pDblDevuelve = com.GenerarRMT(parmt);
-                return pDblDevuelve;
+                return com.GenerarRMT(parmt);
             }
             catch (FaultException fex)
             {
@@ -546,7 +545,7 @@ namespace KSoPamalBD
                 pDataOUT = psngDatOut;
                 return intRet;
             }
-            catch (TimeoutException e)
+            catch (TimeoutException)
             {
                 InicializaServer();
 
